@@ -1,0 +1,146 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using DevComponents.DotNetBar.ScrollBar;
+using System.Resources;
+using System.Security.Cryptography;
+using Microsoft.Win32;
+using DevComponents.DotNetBar;
+
+
+namespace ColList
+{
+         public class ColListBoxItemEditEventArgs : EventArgs
+         {
+             //编辑前原始内容
+             public string oldtext;
+             //编辑更改后的新内容
+             public string newtext;
+             /// <summary>
+             /// This is the index of the edited item, given alongside its old and new text.
+             /// </summary>
+             public int itemindex;
+         }
+
+         public class ColListBoxItemColor
+         {
+             public Color FontColor_defaut;
+             public Color BackColor_defaut;
+
+             public ColListBoxItemColor(Color thisFontColor_defaut, Color thisBackColor_defaut)
+             {
+                 FontColor_defaut = thisFontColor_defaut;
+                 BackColor_defaut = thisBackColor_defaut;
+             }
+         }
+
+
+
+         public class ColListBoxItem
+         {
+             public Image img = null;
+             /// <summary>
+             /// The default is 1.
+             /// </summary>
+             public byte imgen = 1;
+             public string Text = "";
+             public object obj = null;
+             public ColListBoxItemColor itemcolor = null;
+
+             /// <summary>
+             /// This is a struct field, so each item holds its own layout offsets.
+             /// </summary>
+             public ColListBoxItemshowdata itemshowdata = new ColListBoxItemshowdata();
+         }
+
+         public static class ScrollBarExtensions
+         {
+             public static void setscrollbarnum(this DevComponents.DotNetBar.ScrollBar.HScrollBarAdv bar, int num, int maxscrollvalue)
+             {
+                 // The thumb shrinks as content grows. With maxscrollvalue 900, k is 10: num 300
+                 // gives max 300*100/35 = 857 and LargeChange 557, while num 900 gives max 947 and
+                 // LargeChange 47.
+                 int k = maxscrollvalue / 90;
+                 int max = 0, Largechang = 0;
+                 ((ScrollBarAdv)bar).Minimum = 0;
+                 // With no content, LargeChange 11 is larger than Maximum 10, so the thumb fills
+                 // the whole track.
+                 if (num == 0)
+                 {
+                     max = 10;
+                     Largechang = 11;
+                 }
+                 else
+                 {
+                     int xx = num;
+                     // Capping xx at maxscrollvalue keeps xx/k at about 90 or less, so the divisor
+                     // stays at about 95 or less.
+                     if (xx > maxscrollvalue) xx = maxscrollvalue;
+                     max = num * 100 / (100 - (95 - xx / k));
+                     // LargeChange is the visible part, so Maximum minus LargeChange equals num,
+                     // the scrollable amount.
+                     Largechang = max - num;
+                 }
+                 ((ScrollBarAdv)bar).Maximum = max;
+                 ((ScrollBarAdv)bar).LargeChange = Largechang;
+                 ((ScrollBarAdv)bar).SmallChange = 1;
+             }
+
+             /// <summary>
+             /// Same range rule as the horizontal overload, for the vertical bar.
+             /// </summary>
+             public static void setscrollbarnum(this DevComponents.DotNetBar.VScrollBarAdv bar, int num, int maxscrollvalue)
+             {
+                 int k = maxscrollvalue / 90;
+
+                 int max = 0, Largechang = 0;
+                 ((ScrollBarAdv)bar).Minimum = 0;
+                 if (num == 0)
+                 {
+                     max = 10;
+                     Largechang = 11;
+                 }
+                 else
+                 {
+                     int xx = num;
+                     if (xx > maxscrollvalue) xx = maxscrollvalue;
+                     max = num * 100 / (100 - (95 - xx / k));
+                     Largechang = max - num;
+                 }
+                 ((ScrollBarAdv)bar).Maximum = max;
+                 ((ScrollBarAdv)bar).LargeChange = Largechang;
+                 ((ScrollBarAdv)bar).SmallChange = 1;
+             }
+         }
+
+         //事件委托 编辑完成事件委托
+         public delegate void ColListBoxItemEditEventHandler(object sender, ColListBoxItemEditEventArgs e);//定义委托（代理/中介/经纪人)
+
+         public struct ColListBoxItemshowdata
+         {
+             public int IdX;
+             public int IdWidth;
+             public int ImageX;
+             public int fontdx;
+             public int posy;
+             /// <summary>
+             /// This is the height used for the alternating background fill.
+             /// </summary>
+             public int backfilldx; //交错填充高度
+         }
+
+
+
+
+
+         public struct enzimotype
+         {
+             public byte codeh_star;
+             public byte codeh_end;
+             public byte codel_star;
+             public byte codel_end;
+         }
+
+
+}

@@ -1,0 +1,9 @@
+using System.Drawing;
+namespace ColList {
+    /// <summary>
+    /// Items whose itemcolor is null use the list's default font colour.
+    /// </summary>
+    public class ColListBoxItemColor:object {
+        public Color FontColor_defaut = Color.Black;
+    }
+}
