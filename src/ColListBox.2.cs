@@ -11,21 +11,8 @@ using DevComponents.DotNetBar;
 
 namespace ColList
 {
-         public class ColListBoxItemEditEventArgs : EventArgs
+         public partial class ColListBoxItemColor
          {
-             //编辑前原始内容
-             public string oldtext;
-             //编辑更改后的新内容
-             public string newtext;
-             /// <summary>
-             /// This is the index of the edited item, given alongside its old and new text.
-             /// </summary>
-             public int itemindex;
-         }
-
-         public class ColListBoxItemColor
-         {
-             public Color FontColor_defaut;
              public Color BackColor_defaut;
 
              public ColListBoxItemColor(Color thisFontColor_defaut, Color thisBackColor_defaut)
@@ -37,24 +24,7 @@ namespace ColList
 
 
 
-         public class ColListBoxItem
-         {
-             public Image img = null;
-             /// <summary>
-             /// The default is 1.
-             /// </summary>
-             public byte imgen = 1;
-             public string Text = "";
-             public object obj = null;
-             public ColListBoxItemColor itemcolor = null;
-
-             /// <summary>
-             /// This is a struct field, so each item holds its own layout offsets.
-             /// </summary>
-             public ColListBoxItemshowdata itemshowdata = new ColListBoxItemshowdata();
-         }
-
-         public static class ScrollBarExtensions
+         public static partial class ScrollBarExtensions
          {
              public static void setscrollbarnum(this DevComponents.DotNetBar.ScrollBar.HScrollBarAdv bar, int num, int maxscrollvalue)
              {
@@ -113,9 +83,6 @@ namespace ColList
                  ((ScrollBarAdv)bar).SmallChange = 1;
              }
          }
-
-         //事件委托 编辑完成事件委托
-         public delegate void ColListBoxItemEditEventHandler(object sender, ColListBoxItemEditEventArgs e);//定义委托（代理/中介/经纪人)
 
          public struct ColListBoxItemshowdata
          {

@@ -17,7 +17,7 @@ namespace ColList {
         }
         public ItemShowData itemshowdata = new ItemShowData();
         public ColListBoxItemColor itemcolor = null;
-        public string Text;
+        public string Text = "";
         /// <summary>
         /// Icon is drawn normally at 1 and in disabled style at any other value.
         /// </summary>
