@@ -362,7 +362,7 @@ namespace ColList {
             }
         }
         public void Items_Remove(int index) {
-            if (index < Items.Count) {
+            if (index > -1 && index < Items.Count) {
                 Items.RemoveAt(index);
                 // If the selection now points past the end, RefvScrollBar pulls it back to the
                 // last row.
@@ -462,7 +462,7 @@ namespace ColList {
                         // characters.
                         if (ascii[0] >= 32 & ascii[0] <= 126) {
                             itemtext += tostrencode.GetString(ascii, 0, 1);
-                        } else if (u < texts.Length - 1 && ascii[0] >= begin1 & ascii[0] <= begin2) {
+                        } else if (u < texts.Length - 1 && texts[u + 1].Length == 2 && ascii[0] >= begin1 & ascii[0] <= begin2) {
                             ascii[1] = Convert.ToByte(Convert.ToInt32(texts[u + 1], 16));
                             if (ascii[1] >= min && ascii[1] <= max) {
                                 itemtext += tostrencode.GetString(ascii, 0, 2);
@@ -505,6 +505,7 @@ namespace ColList {
             // The wide layout box keeps NoWrap text on one line.
             regions = g.MeasureCharacterRanges(word, font, layoutRect, measureStringFormat);
             h_width = regions[0].GetBounds(g).Right;
+            regions[0].Dispose();
             return (int)h_width;
         }
 
@@ -540,7 +541,7 @@ namespace ColList {
         /// 刷新滚动条和列表层
         /// </summary>
         private void RefvScrollBar() {
-            if (!ischonghui || Width < 5) return;
+            if (!ischonghui || Width < 5 || Height <= thislistborderwidth * 2) return;
             if (thisbm != null) thisbm.Dispose();
             // First sized to the full area inside the border. For example, 307x244 with border 1
             // gives 305x242.
@@ -604,7 +605,8 @@ namespace ColList {
             bmplock = true;
             string itemtext = "";
             SolidBrush fontbrush;
-            Font font = new Font(Encoding.Default.EncodingName, thisitemfontsize);
+            Font font = new Font(this.Font.FontFamily, thisitemfontsize);
+            SolidBrush backbrush = new SolidBrush(this.BackColor);
 
             Graphics front = Graphics.FromImage(thisbm);
             front.Clear(this.BackColor);
@@ -639,7 +641,7 @@ namespace ColList {
 
             //画序号
             if (thisidwidth > 0) {
-                front.FillRectangle(new SolidBrush(this.BackColor), 0, v, thisidwidth, thisbm.Height);
+                front.FillRectangle(backbrush, 0, v, thisidwidth, thisbm.Height);
             }
 
             for (int u = start; u < Items.Count && v < thisbm.Height; u++) {
@@ -671,8 +673,8 @@ namespace ColList {
                 }
 
                 if (Items[u].itemshowdata.idw > 0) {//show itemid
-                    front.FillRectangle(new SolidBrush(this.BackColor), Items[u].itemshowdata.iddx, v, Items[u].itemshowdata.idw, thisitemheight);
-                    front.DrawString(u.ToString(), font, new SolidBrush(Color.Gray), new PointF(Items[u].itemshowdata.iddx, v + (Itemheight - font.Height) / 2));
+                    front.FillRectangle(backbrush, Items[u].itemshowdata.iddx, v, Items[u].itemshowdata.idw, thisitemheight);
+                    front.DrawString(u.ToString(), font, Brushes.Gray, new PointF(Items[u].itemshowdata.iddx, v + (Itemheight - font.Height) / 2));
                 }
 
                 // Selection wins over hover when both fall on the same row.
@@ -680,20 +682,23 @@ namespace ColList {
                     Rectangle backfillrectrem = new Rectangle(Items[u].itemshowdata.backfilldx, v + 1, thisbm.Width - Items[u].itemshowdata.backfilldx - 1, thisitemheight - 2);
                     SolidBrush backfill = new SolidBrush(thisitembackcolor_select);
                     front.FillRectangle(backfill, backfillrectrem);
-                    front.DrawRectangle(new Pen(new SolidBrush(thisitembordercolor_select), 1), Items[u].itemshowdata.backfilldx, v + 1, thisbm.Width - Items[u].itemshowdata.backfilldx - 2, thisitemheight - 2);
+                    backfill.Dispose();
+                    using (Pen pen = new Pen(thisitembordercolor_select, 1)) front.DrawRectangle(pen, Items[u].itemshowdata.backfilldx, v + 1, thisbm.Width - Items[u].itemshowdata.backfilldx - 2, thisitemheight - 2);
                     fontbrush = new SolidBrush(thisitemfontcolor_select);
                 } else if (u == moveindex) {
                     Rectangle backfillrectrem = new Rectangle(Items[u].itemshowdata.backfilldx, v + 1, thisbm.Width - Items[u].itemshowdata.backfilldx - 1, thisitemheight - 2);
-                    LinearGradientBrush backfill = new LinearGradientBrush(backfillrectrem, thisitemmovebackcolor1, thisitemmovebackcolor2, LinearGradientMode.Vertical); front.FillRectangle(backfill, backfillrectrem);
-                    front.DrawRectangle(new Pen(new SolidBrush(thisitembordercolor_move), 1), Items[u].itemshowdata.backfilldx, v + 1, thisbm.Width - Items[u].itemshowdata.backfilldx - 2, thisitemheight - 2);
+                    LinearGradientBrush backfill = new LinearGradientBrush(backfillrectrem, thisitemmovebackcolor1, thisitemmovebackcolor2, LinearGradientMode.Vertical); front.FillRectangle(backfill, backfillrectrem); backfill.Dispose();
+                    using (Pen pen = new Pen(thisitembordercolor_move, 1)) front.DrawRectangle(pen, Items[u].itemshowdata.backfilldx, v + 1, thisbm.Width - Items[u].itemshowdata.backfilldx - 2, thisitemheight - 2);
                     fontbrush = new SolidBrush(Items[u].itemcolor == null ? thisitemfontcolor_defaut : Items[u].itemcolor.FontColor_defaut);
                 } else {
-                    front.FillRectangle(new SolidBrush(this.BackColor), Items[u].itemshowdata.backfilldx, v + 1, thisbm.Width - Items[u].itemshowdata.backfilldx - 1, thisitemheight - 2);
+                    front.FillRectangle(backbrush, Items[u].itemshowdata.backfilldx, v + 1, thisbm.Width - Items[u].itemshowdata.backfilldx - 1, thisitemheight - 2);
                     fontbrush = new SolidBrush(Items[u].itemcolor == null ? thisitemfontcolor_defaut : Items[u].itemcolor.FontColor_defaut);
                 }
                 // Disabled lists draw all text grey, whatever its colour.
-                if (Enabled == false)
+                if (Enabled == false) {
+                    fontbrush.Dispose();
                     fontbrush = new SolidBrush(Color.Gray);
+                }
 
                 if (hextoascii) {
                     itemtext = gethextoascii(Items[u].Text);
@@ -701,6 +706,7 @@ namespace ColList {
                     itemtext = Items[u].Text;
                 }
                 front.DrawString(itemtext, font, fontbrush, new PointF(Items[u].itemshowdata.fontdx, v + (Itemheight - font.Height) / 2));
+                fontbrush.Dispose();
 
                 if (Items[u].img != null) {
                     // The icon is drawn normally only when imgen is 1 and the control is enabled.
@@ -714,6 +720,9 @@ namespace ColList {
                 v = v + thisitemheight;
 
             }
+            backbrush.Dispose();
+            font.Dispose();
+            front.Dispose();
             // Releases the lock and copies the bitmap to screen at once instead of waiting for a
             // Paint message.
             bmplock = false;
@@ -871,8 +880,11 @@ namespace ColList {
                     // Draws through CreateGraphics because Refshow calls this with null args. A
                     // pen offset of half the border width keeps the whole border line inside the
                     // control.
-                    this.CreateGraphics().DrawRectangle(new Pen(new SolidBrush(thislistbordercolor), thislistborderwidth), thislistborderwidth / 2, thislistborderwidth / 2, this.Width - thislistborderwidth, this.Height - thislistborderwidth);
-                    this.CreateGraphics().DrawImage(thisbm, thislistborderwidth, thislistborderwidth);
+                    using (Graphics g = this.CreateGraphics())
+                    using (Pen pen = new Pen(thislistbordercolor, thislistborderwidth)) {
+                        g.DrawRectangle(pen, thislistborderwidth / 2, thislistborderwidth / 2, this.Width - thislistborderwidth, this.Height - thislistborderwidth);
+                        g.DrawImage(thisbm, thislistborderwidth, thislistborderwidth);
+                    }
                 }
             } catch {
             }

@@ -121,6 +121,11 @@ public class ColListBoxTests : IDisposable {
         // The selected row: blue behind white text.
         Assert.Equal(Color.Blue.ToArgb(), Shown().GetPixel(150, 4 * 18 + 9).ToArgb());
         Assert.True(Any(4, list.Items[4].itemshowdata.fontdx, 40, c => c.R > 200 && c.G > 200));
+        // Squeezed to its border, the list keeps its rows and lays them out again when it grows.
+        list.Height = 2;
+        list.Items_Add(new ColListBoxItem { Text = "more" });
+        list.Height = 100;
+        Assert.True(Bar.Visible);
 
         list.Enabled = false;
         Assert.False(Any(0, row0.fontdx, 40, Dark));
@@ -301,6 +306,7 @@ public class ColListBoxTests : IDisposable {
         Assert.Equal("你", hex("C4 E3"));
         // Printable bytes pass alone; a lead byte without a trail byte stays hex.
         Assert.Equal(@"a\xC4 \x80\xC4", hex("61 C4 20 80 C4"));
+        Assert.Equal(@"\xC4a\xC4", hex("C4  61 C4 414"));
         // Single-byte mode keeps only min..max; tokens that are not two digits are skipped.
         list.AsciiToStrzimo = new byte[] { 0, 0, 0x30, 0x39 };
         Assert.Equal(@"1\x41", hex("31 4 41 414"));
