@@ -1,29 +1,8 @@
-using System;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Windows.Forms;
-using DevComponents.DotNetBar.ScrollBar;
-using System.Resources;
-using System.Security.Cryptography;
-using Microsoft.Win32;
 using DevComponents.DotNetBar;
 
 
 namespace ColList
 {
-         public partial class ColListBoxItemColor
-         {
-             public Color BackColor_defaut;
-
-             public ColListBoxItemColor(Color thisFontColor_defaut, Color thisBackColor_defaut)
-             {
-                 FontColor_defaut = thisFontColor_defaut;
-                 BackColor_defaut = thisBackColor_defaut;
-             }
-         }
-
-
-
          public static partial class ScrollBarExtensions
          {
              public static void setscrollbarnum(this DevComponents.DotNetBar.ScrollBar.HScrollBarAdv bar, int num, int maxscrollvalue)
@@ -82,31 +61,6 @@ namespace ColList
                  ((ScrollBarAdv)bar).LargeChange = Largechang;
                  ((ScrollBarAdv)bar).SmallChange = 1;
              }
-         }
-
-         public struct ColListBoxItemshowdata
-         {
-             public int IdX;
-             public int IdWidth;
-             public int ImageX;
-             public int fontdx;
-             public int posy;
-             /// <summary>
-             /// This is the height used for the alternating background fill.
-             /// </summary>
-             public int backfilldx; //交错填充高度
-         }
-
-
-
-
-
-         public struct enzimotype
-         {
-             public byte codeh_star;
-             public byte codeh_end;
-             public byte codel_star;
-             public byte codel_end;
          }
 
 
