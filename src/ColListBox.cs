@@ -202,7 +202,7 @@ namespace ColList {
             set { thisitemeditenabled = value; }
         }
 
-        System.Drawing.Color thislistbordercolor = Color.FromArgb((int)51, (int)153, (int)255);
+        System.Drawing.Color thislistbordercolor = Color.FromArgb(51, 153, 255);
         public Color listbordercolor {
             get { return thislistbordercolor; }
             set { thislistbordercolor = value; }

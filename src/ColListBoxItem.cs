@@ -5,7 +5,7 @@ namespace ColList {
     /// Refshow fills itemshowdata only for rows it draws, and itemedit reads posy and backfilldx
     /// from it.
     /// </summary>
-    public class ColListBoxItem : object {
+    public class ColListBoxItem {
         [Serializable]
         public struct ItemShowData {
             public int posy;

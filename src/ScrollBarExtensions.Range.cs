@@ -1,6 +1,3 @@
-using DevComponents.DotNetBar;
-
-
 namespace ColList
 {
          public static partial class ScrollBarExtensions
@@ -12,7 +9,7 @@ namespace ColList
                  // LargeChange 47.
                  int k = maxscrollvalue / 90;
                  int max = 0, Largechang = 0;
-                 ((ScrollBarAdv)bar).Minimum = 0;
+                 bar.Minimum = 0;
                  // With no content, LargeChange 11 is larger than Maximum 10, so the thumb fills
                  // the whole track.
                  if (num == 0)
@@ -31,9 +28,9 @@ namespace ColList
                      // the scrollable amount.
                      Largechang = max - num;
                  }
-                 ((ScrollBarAdv)bar).Maximum = max;
-                 ((ScrollBarAdv)bar).LargeChange = Largechang;
-                 ((ScrollBarAdv)bar).SmallChange = 1;
+                 bar.Maximum = max;
+                 bar.LargeChange = Largechang;
+                 bar.SmallChange = 1;
              }
 
              /// <summary>
@@ -44,7 +41,7 @@ namespace ColList
                  int k = maxscrollvalue / 90;
 
                  int max = 0, Largechang = 0;
-                 ((ScrollBarAdv)bar).Minimum = 0;
+                 bar.Minimum = 0;
                  if (num == 0)
                  {
                      max = 10;
@@ -57,9 +54,9 @@ namespace ColList
                      max = num * 100 / (100 - (95 - xx / k));
                      Largechang = max - num;
                  }
-                 ((ScrollBarAdv)bar).Maximum = max;
-                 ((ScrollBarAdv)bar).LargeChange = Largechang;
-                 ((ScrollBarAdv)bar).SmallChange = 1;
+                 bar.Maximum = max;
+                 bar.LargeChange = Largechang;
+                 bar.SmallChange = 1;
              }
          }
 
