@@ -624,14 +624,14 @@ namespace ColList {
                 v = 0;
             }
             // Scroll offset in pixels, used to turn a mouse Y into a row.
-            int vv = vScrollBar1.Visible ? vScrollBar1.Value - vScrollBar1.Minimum : 0;
+            int scrolly = vScrollBar1.Visible ? vScrollBar1.Value - vScrollBar1.Minimum : 0;
 
             moveindex = -1;
             // movepos.Y of 0 means the pointer has left. Each redraw while hovering raises
             // ItemMouseMove again, with null args.
             if (thisitemmovestate && Items.Count > 0 && movepos.Y > 0) {
-                int aaa = movepos.Y + vv - thislistborderwidth;
-                moveindex = aaa / thisitemheight;
+                int pointy = movepos.Y + scrolly - thislistborderwidth;
+                moveindex = pointy / thisitemheight;
                 if (moveindex < 0) moveindex = -1;
             }
             if (moveindex > -1 && moveindex < Items.Count) {
@@ -741,10 +741,10 @@ namespace ColList {
         private void ColListBox_MouseDown(object sender, MouseEventArgs e) {
             // Row = (Y + scroll - border) / row height. For example, Y 50, scroll 40 and border 1
             // give 89/18 = row 4. Clicks below the last row give an index the setter ignores.
-            int vv = vScrollBar1.Visible ? vScrollBar1.Value - vScrollBar1.Minimum : 0;
+            int scrolly = vScrollBar1.Visible ? vScrollBar1.Value - vScrollBar1.Minimum : 0;
             if (Items.Count > 0) {
-                int selectindex = e.Y + vv - thislistborderwidth;
-                SelectItemindex = selectindex / thisitemheight;
+                int pointy = e.Y + scrolly - thislistborderwidth;
+                SelectItemindex = pointy / thisitemheight;
                 if (ItemMouseDown != null) ItemMouseDown(itemindex, e);
             }
         }
@@ -850,27 +850,26 @@ namespace ColList {
         }
 
         private void ColListBox_MouseMove(object sender, MouseEventArgs e) {
-            int aaa = -1;
+            int pointindex = -1;
             movepos.X = e.X;
             movepos.Y = e.Y;
-            int vv = vScrollBar1.Visible ? vScrollBar1.Value - vScrollBar1.Minimum : 0;
+            int scrolly = vScrollBar1.Visible ? vScrollBar1.Value - vScrollBar1.Minimum : 0;
             // Redraws only when the hovered row changes.
             if (thisitemmovestate && Items.Count > 0 && e.Y > 0) {
-                aaa = -1;
-                int bbb = movepos.Y + vv - thislistborderwidth;
-                aaa = bbb / thisitemheight;
-                if (aaa < 0) aaa = -1;
-                if (aaa != moveindex && aaa < Items.Count) {
-                    moveindex = aaa;
+                int pointy = movepos.Y + scrolly - thislistborderwidth;
+                pointindex = pointy / thisitemheight;
+                if (pointindex < 0) pointindex = -1;
+                if (pointindex != moveindex && pointindex < Items.Count) {
+                    moveindex = pointindex;
                     Refshow();
                 }
             }
             // With itemmovestate off, or below the last row, every move raises ItemMouseLeave with
             // a null sender.
-            if (aaa == -1 || aaa >= Items.Count) {
+            if (pointindex == -1 || pointindex >= Items.Count) {
                 if (ItemMouseLeave != null) ItemMouseLeave(null, e);
             } else {
-                if (ItemMouseMove != null) ItemMouseMove(Items[aaa], e);
+                if (ItemMouseMove != null) ItemMouseMove(Items[pointindex], e);
             }
         }
 
