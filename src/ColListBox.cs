@@ -795,8 +795,7 @@ namespace ColList {
                     edittextbox.KeyPress -= new KeyPressEventHandler(textboxkeypress);
                     edittextbox.LostFocus -= new EventHandler(textboxlostfouce);
                     this.Controls.Remove(edittextbox);
-                    if (edittextbox != null)
-                        edittextbox.Dispose();
+                    edittextbox.Dispose();
                     edittextbox = null;
                     this.Refresh();
                 }
@@ -813,8 +812,7 @@ namespace ColList {
                 string olditemtext = thisitems[SelectItemindex].Text;
                 thisitems[SelectItemindex].Text = newitemtext;
                 this.Controls.Remove(edittextbox);
-                if (edittextbox != null)
-                    edittextbox.Dispose();
+                edittextbox.Dispose();
                 edittextbox = null;
                 ColListBoxItemEditEventArgs eventargs = new ColListBoxItemEditEventArgs() { oldtext = olditemtext, newtext = newitemtext, itemindex = SelectItemindex };
                 // ItemEditEnd fires only when the text changed, but the text is written back
